@@ -169,13 +169,13 @@ namespace OldLoop.PluginSetup
                     switch (__instance.LinksToLayerType)
                     {
                         case LG_LayerType.MainLayer:
-                            int main = (int)__instance.m_sound.Post(3004640457U, true);
+                            __instance.m_sound.Post(3004640457U, true);
                             break;
                         case LG_LayerType.SecondaryLayer:
-                            int second = (int)__instance.m_sound.Post(4163784587U, true);
+                            __instance.m_sound.Post(4163784587U, true);
                             break;
                         case LG_LayerType.ThirdLayer:
-                            int third = (int)__instance.m_sound.Post(2904532955U, true);
+                            __instance.m_sound.Post(2904532955U, true);
                             break;
                     }
                     BepInExSetup.logSource.LogDebug($"Playing Bulkhead Sounds");
