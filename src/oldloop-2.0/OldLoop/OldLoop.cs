@@ -138,7 +138,7 @@ namespace OldLoop.PluginSetup
                 ptr = bytesPtr;
                 return true;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 size = 0;
                 ptr = IntPtr.Zero;
